@@ -3,4 +3,4 @@
 # requests, which can't be had here). It prints its pid and arguments, then runs for the seconds
 # given as its first argument; exec keeps the same pid, so killing the tracked run ends it.
 echo "envio-requisicao: pid $$, argumentos: $*"
-exec sleep "${1:-60}"
+exec sleep "$1"
