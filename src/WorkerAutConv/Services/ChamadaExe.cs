@@ -1,4 +1,5 @@
  using System.Diagnostics;
+using System.Runtime.CompilerServices;
 
 namespace WorkerAutConv.Services
 {
@@ -10,10 +11,18 @@ namespace WorkerAutConv.Services
         private static int _currentProcessId = 0;
 
         /// <summary>
+        /// The tracked run itself. A lookup by ID could, once the run has ended, find another
+        /// process that the OS gave the same ID.
+        /// </summary>
+        private static Process? _currentProcess = null;
+
+        /// <summary>
         /// Starts the program when no tracked run is alive. Otherwise it kills the run once it
         /// exceeds IntervaloEncerrarExecucaoEmSegundos, and the next tick starts a new one. Returns
-        /// false only when the start fails or an exception is thrown.
+        /// false only when the start fails or an exception is thrown. Timer ticks that overlap
+        /// run here one at a time.
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public static bool ProcessExe(AutConvSettings AppSettings)
         {
             try
@@ -24,9 +33,9 @@ namespace WorkerAutConv.Services
                 {
                     try
                     {
-                        // ArgumentException means no process has this ID any more. Both catches
-                        // lead to a fresh start below.
-                        process = Process.GetProcessById(_currentProcessId);
+                        // The run started by this class, so an ended run shows HasExited below
+                        // and leads to a fresh start.
+                        process = _currentProcess;
                     }
                     catch (ArgumentException)
                     {
@@ -51,6 +60,8 @@ namespace WorkerAutConv.Services
 				}
 
 				_currentProcessId = process.Id;
+				_currentProcess?.Dispose();
+				_currentProcess = process;
                 }
                 else if ( process!=null && !process.HasExited){
 
@@ -78,7 +89,7 @@ namespace WorkerAutConv.Services
             {
                 if (_currentProcessId > 0)
                 {
-                    Process process = Process.GetProcessById(_currentProcessId);
+                    Process process = _currentProcess!;
                     if (process != null && !process.HasExited)
                     {
                         process.Kill();
@@ -119,7 +130,7 @@ namespace WorkerAutConv.Services
             {
                 if (_currentProcessId > 0)
                 {
-                    Process process = Process.GetProcessById(_currentProcessId);
+                    Process process = _currentProcess!;
                     if (process != null && !process.HasExited)
                     {
                         // StartTime is local time, matching DateTime.Now. A start at 10:00:00 and
