@@ -89,7 +89,7 @@ namespace WorkerAutConv.Services
             {
                 if (_currentProcessId > 0)
                 {
-                    Process process = _currentProcess!;
+                    Process? process = _currentProcess;
                     if (process != null && !process.HasExited)
                     {
                         process.Kill();
@@ -130,7 +130,7 @@ namespace WorkerAutConv.Services
             {
                 if (_currentProcessId > 0)
                 {
-                    Process process = _currentProcess!;
+                    Process? process = _currentProcess;
                     if (process != null && !process.HasExited)
                     {
                         // StartTime is local time, matching DateTime.Now. A start at 10:00:00 and
